@@ -89,7 +89,7 @@ namespace Ixdalin.VideoSDK.TimelineCom
     /// </summary>
     [Guid("6C1C72DB-248E-4dda-8576-4B2BD1413561")]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
-    public interface TimelineEvents
+    public partial interface TimelineEvents
     {
         [DispId(0x60030000)]
         void SelectedTimeRangeChanged(Ixdalin.VideoSDK.Timeline.ITimeInterval range);

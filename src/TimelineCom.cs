@@ -96,8 +96,9 @@ namespace Ixdalin.VideoSDK.TimelineCom
 
         parentKey.DeleteSubKey("Control", false);
 
-        parentKey.OpenSubKey("InprocServer32", true);
-        parentKey.DeleteSubKey("CodeBase", false);
+        RegistryKey subKey = parentKey.OpenSubKey("InprocServer32", true);
+        subKey.DeleteValue("CodeBase", false);
+        subKey.Close();
 
         parentKey.Close();
     }

@@ -7,9 +7,7 @@ namespace Ixdalin.VideoSDK.TimelineCom
   /// Exported interface to hook up events to the TimelineCom ActiveX control
   /// </summary>
 
-  [Guid("76EAA48E-6C2C-4c5c-A179-1155AD86678A")]
-  [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-  public interface TimelineEvents
+  public partial interface TimelineEvents
   {
     [DispId(1)] void OnRightMouseDown();
     [DispId(2)] void OnSelectedTimeRangeChanged();
