@@ -145,8 +145,7 @@ namespace Ixdalin.VideoSDK.TimelineCom
 
     public DateTime CreateTime(uint sec2000UTC)
     {
-      DateTime dt = s_baseTimeSec2000.AddSeconds(sec2000UTC);
-      return dt;
+      return s_baseTimeSec2000.AddSeconds(sec2000UTC);
     }
 
     public uint CreateTimeSec2000Utc(DateTime timeUTC)
